@@ -1,0 +1,11 @@
+namespace HBUI.Commands
+{
+    public enum CommandKind : int
+    {
+        Cancel,
+        ShipAddr,
+        Attach,
+        Help,
+        AutoFill
+    }
+}

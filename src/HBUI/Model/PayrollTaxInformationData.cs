@@ -1,0 +1,12 @@
+using System;
+
+namespace HBUI.Model
+{
+    [Serializable]
+    public class PayrollTaxInformationData
+    {
+        public string PayrollContact { get; set; }
+        public string PayrollTitle { get; set; }
+        public string PayrollPhone { get; set; }
+    }
+}

@@ -1,0 +1,12 @@
+using System;
+
+namespace HBUI.Model
+{
+    [Serializable]
+    public class ReportInformationData
+    {
+        public int FiscalBegin { get; set; }
+        public int TaxBegin { get; set; }
+        public int IncomeTaxFormUsed { get; set; }
+    }
+}
