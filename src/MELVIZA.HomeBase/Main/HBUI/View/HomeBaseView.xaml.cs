@@ -22,15 +22,14 @@ using LeftNavigationPane.MyApplications.ViewModel;
 using System.Runtime.InteropServices;
 using HBUtility;
 using System.Collections.Concurrent;
-using ManagedCommon.Framework.Messaging;
-using ManagedCommon.Framework.Messaging.Payload;
 using ManagedCommon.Utils;
-using ManagedCommon.Utils.CommandWrappers.NavPaneCommands;
 using ManagedCommon.QBEnvironment;
-using ManagedCommon.Interfaces.Installer;
 using System.Windows.Automation;
 using DataSyncUtils;
 using IPPLogin.Utils.Hydration;
+using ROAHelper.Model;
+using ROAHelper.Utils;
+using System.Net;
 
 namespace HBUI.View
 {
@@ -511,7 +510,7 @@ namespace HBUI.View
                     }
                     btnList[count].Click += new RoutedEventHandler(this.btn1_Click);
                     btnList[count].Visibility = System.Windows.Visibility.Visible;
-                    btnList[count].Visibility = System.Windows.Visibility.Visible;
+                    textList[count].Visibility = System.Windows.Visibility.Visible;
                     
                     if (String.Compare(textBlockinMan.Text, textList[count].Text, StringComparison.CurrentCultureIgnoreCase) == 0)
                     {
@@ -982,6 +981,32 @@ namespace HBUI.View
             workerThread.DoWork += new System.ComponentModel.DoWorkEventHandler(UpdateGrant);
             workerThread.RunWorkerAsync(IUSIntegratorObj);
             
+        }
+
+        /// <summary>
+        /// Updates the signed-in user's grant on the company's realm
+        /// </summary>
+        /// <param name="sender"></param>
+        /// <param name="e"></param>
+        private void UpdateGrant(object sender, DoWorkEventArgs e)
+        {
+            try
+            {
+                IUSIntegrator.IUSIntegratorClass iusInteg = e.Argument as IUSIntegrator.IUSIntegratorClass;
+                if (null != iusInteg)
+                {
+                    WebHeaderCollection header = IUSHelper.GetOAuth2Header(new IUSOptions(QIMWrapper.GetSignedInUserName(), false, null));
+                    iusInteg.setOAuth2Headers(header);
+                    if (!iusInteg.UpdateGrant())
+                    {
+                        TraceMessage.Warning("UpdateGrant failed");
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                TraceMessage.Warning(ex.Message);
+            }
         }
 
         private void Image_KeyDown(object sender, KeyEventArgs e)
