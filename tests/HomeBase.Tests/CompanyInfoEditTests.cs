@@ -43,6 +43,8 @@ namespace HomeBase.Tests
             Assert.Equal("Error", dialog["CompanyEmail"]);
             dialog.CompanyEmail = "office@example.com";
             Assert.Null(dialog["CompanyEmail"]);
+            dialog.CompanyEmail = "office@example.info";
+            Assert.Null(dialog["CompanyEmail"]);
 
             dialog.CompanyAddress = "1 Main Street\r\n" + new string('x', 42);
             Assert.Equal("Each address line should not exceed 41 characters", dialog["CompanyAddress"]);

@@ -179,7 +179,7 @@ namespace HBUI.Model
             if (!string.IsNullOrEmpty(companyEmail) &&
                 !Regex.IsMatch(
                     companyEmail,
-                    @"^([\w\.\-]+)@([\w\-]+)((\.(\w){2,3})+)$"
+                    @"^([\w\.\-]+)@([\w\-]+)((\.(\w){2,})+)$"
                     )
                 )
             {

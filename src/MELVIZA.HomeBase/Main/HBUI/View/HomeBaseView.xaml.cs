@@ -526,6 +526,7 @@ namespace HBUI.View
                 catch (Exception exceptionException)
                 {
                     TraceMessage.Error("Subscriptions within loop:" + exceptionException.ToString());
+                    j++;
                 }        
             }
 
@@ -663,6 +664,7 @@ namespace HBUI.View
                     catch (Exception exceptionException)
                     {
                         TraceMessage.Error("Recommended apps loading metadata: " + exceptionException.ToString());
+                        j++;
                     }
                 }
 
