@@ -34,7 +34,7 @@ using System.Net;
 namespace HBUI.View
 {
     /// <summary>
-    /// Interaction logic for HomeBaseWindow.xaml
+    /// Interaction logic for HomeBaseView.xaml
     /// </summary>
     public partial class HomeBaseView : UserControl
     {
