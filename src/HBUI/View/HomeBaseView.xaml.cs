@@ -79,10 +79,10 @@ namespace HBUI.View
             SyncGrantIfRequired();
         }
 
-        private object QBlock = new object();
+        private object refreshLock = new object();
         public void RefreshAll()
         {
-            lock (this.QBlock)
+            lock (this.refreshLock)
             {
                 UpdateControls();
             }
@@ -110,7 +110,7 @@ namespace HBUI.View
             this.Dispatcher.BeginInvoke(DispatcherPriority.ApplicationIdle,
                new ThreadStart(delegate()
                {
-                   lock (this.QBlock)
+                   lock (this.refreshLock)
                    {
                        try
                        {
@@ -333,12 +333,12 @@ namespace HBUI.View
                     refreshRegUI();
                     this.RefreshAll();
                 }
-                catch (Exception exceptionException)
+                catch (Exception ex)
                 {
-                    TraceMessage.Error("Error in refreshing homebase UI : " + exceptionException.ToString());
+                    TraceMessage.Error("Error in refreshing homebase UI : " + ex.ToString());
                 }
 
-            }), DispatcherPriority.Normal, new object[0]);
+            }), DispatcherPriority.Normal);
 
             TraceMessage.Info("refreshUI (Login) Ends ...");
         }
@@ -387,7 +387,7 @@ namespace HBUI.View
             }
         }
 
-        private void Window_Loaded(object sender, RoutedEventArgs e)
+        private void HomeBaseView_Loaded(object sender, RoutedEventArgs e)
         {
             if (_homeBaseModel._qbUserInfo.HBEntitlements != null)
             {
@@ -443,7 +443,7 @@ namespace HBUI.View
                 btnItem.IsEnabled = true;
                 btnItem.IsHitTestVisible = false;
                 btnItem.IsTabStop = false;
-                btnItem.Click -= new RoutedEventHandler(this.btn1_Click);
+                btnItem.Click -= new RoutedEventHandler(this.appBtn_Click);
             }
 
             foreach (TextBlock textItem in textList)
@@ -451,7 +451,6 @@ namespace HBUI.View
                 textItem.Visibility = System.Windows.Visibility.Hidden;
                 
             }
-            BrushConverter bc = new BrushConverter();
             int count=0;
             while(currPtr>_homeBaseModel._qbUserInfo.HBEntitlements.Count())
             {
@@ -478,54 +477,54 @@ namespace HBUI.View
                         GetIconForApp(ent, ref im);
                         myStackPanel.Children.Add(im);
                     }
-                    catch (Exception exceptionException)
+                    catch (Exception ex)
                     {
-                        TraceMessage.Error("Subscriptions loading image failed:" + exceptionException.ToString());
+                        TraceMessage.Error("Subscriptions loading image failed:" + ex.ToString());
                     }
 
-                    TextBlock textBlockinMan = new TextBlock();
-                    textBlockinMan.Margin = new Thickness(8, 5, 0, 0);
-                    textBlockinMan.VerticalAlignment = VerticalAlignment.Top;
-                    textBlockinMan.FontWeight = FontWeights.Normal;
-                    textBlockinMan.Text = ent.srvText4Image;
-                    textBlockinMan.Height = 38;
-                    textBlockinMan.Width = 72;
-                    textBlockinMan.TextAlignment = TextAlignment.Left;
-                    textBlockinMan.TextWrapping = TextWrapping.Wrap;
-                    myStackPanel.Children.Add(textBlockinMan);
+                    TextBlock appTextBlock = new TextBlock();
+                    appTextBlock.Margin = new Thickness(8, 5, 0, 0);
+                    appTextBlock.VerticalAlignment = VerticalAlignment.Top;
+                    appTextBlock.FontWeight = FontWeights.Normal;
+                    appTextBlock.Text = ent.srvText4Image;
+                    appTextBlock.Height = 38;
+                    appTextBlock.Width = 72;
+                    appTextBlock.TextAlignment = TextAlignment.Left;
+                    appTextBlock.TextWrapping = TextWrapping.Wrap;
+                    myStackPanel.Children.Add(appTextBlock);
                     btnList[count].Content = myStackPanel;
                     btnList[count].Tag = ent;
-                    if (textBlockinMan.Text.Length == 0 && myStackPanel.Children.Count == 0)
+                    if (appTextBlock.Text.Length == 0 && myStackPanel.Children.Count == 0)
                     {
-                        textBlockinMan.Text = ent.serviceID;
+                        appTextBlock.Text = ent.serviceID;
                     }
 
                     textList[count].IsHitTestVisible=  !ent.isBtnDisabled ;
                     textList[count].Text = ent.srvTextunderImage;
-                    textBlockinMan.TextWrapping = System.Windows.TextWrapping.Wrap;
+                    appTextBlock.TextWrapping = System.Windows.TextWrapping.Wrap;
                     btnList[count].IsHitTestVisible = !ent.isBtnDisabled;
                     if (ent.isBtnDisabled == false)
                     {
                         btnList[count].IsTabStop = true;
                     }
-                    btnList[count].Click += new RoutedEventHandler(this.btn1_Click);
+                    btnList[count].Click += new RoutedEventHandler(this.appBtn_Click);
                     btnList[count].Visibility = System.Windows.Visibility.Visible;
                     textList[count].Visibility = System.Windows.Visibility.Visible;
                     
-                    if (String.Compare(textBlockinMan.Text, textList[count].Text, StringComparison.CurrentCultureIgnoreCase) == 0)
+                    if (String.Compare(appTextBlock.Text, textList[count].Text, StringComparison.CurrentCultureIgnoreCase) == 0)
                     {
-                        AutomationProperties.SetName(btnList[count], textBlockinMan.Text);
+                        AutomationProperties.SetName(btnList[count], appTextBlock.Text);
                     }
                     else
                     {
-                        AutomationProperties.SetName(btnList[count], textBlockinMan.Text + textList[count].Text);
+                        AutomationProperties.SetName(btnList[count], appTextBlock.Text + textList[count].Text);
                     }
                     count++;
                     j++;
                 }
-                catch (Exception exceptionException)
+                catch (Exception ex)
                 {
-                    TraceMessage.Error("Subscriptions within loop:" + exceptionException.ToString());
+                    TraceMessage.Error("Subscriptions within loop:" + ex.ToString());
                     j++;
                 }        
             }
@@ -555,9 +554,9 @@ namespace HBUI.View
             TraceMessage.Info("UpdateSubscriptions Ends ...");
         }
 
-        private void btn1_Click(object sender, RoutedEventArgs e)
+        private void appBtn_Click(object sender, RoutedEventArgs e)
         {
-            TraceMessage.Info("btn1_Click Begins ...");
+            TraceMessage.Info("appBtn_Click Begins ...");
             try
             {
                 this.Cursor = Cursors.Wait;
@@ -575,7 +574,7 @@ namespace HBUI.View
             {
                 this.Cursor = Cursors.Arrow;
             }
-            TraceMessage.Info("btn1_Click Ends ...");
+            TraceMessage.Info("appBtn_Click Ends ...");
         }
 
         private void UpdateRecommendedSubscriptions()
@@ -595,7 +594,6 @@ namespace HBUI.View
                     textItem.Visibility = System.Windows.Visibility.Hidden;
                 }
 
-                BrushConverter bc = new BrushConverter();
                 int count = 0;
                 while (currRecPtr > _homeBaseModel._qbUserInfo.HBRecommendedEntitlements.Count())
                 {
@@ -622,27 +620,27 @@ namespace HBUI.View
                             this.GetIconForApp(ent, ref im);
                             myStackPanel.Children.Add(im);
                         }
-                        catch (Exception exceptionException)
+                        catch (Exception ex)
                         {
-                            TraceMessage.Error("Image failed " + exceptionException.ToString());
+                            TraceMessage.Error("Image failed " + ex.ToString());
                         }
 
-                        TextBlock textBlockinMan = new TextBlock();
-                        textBlockinMan.Margin = new Thickness(8, 5, 0, 0);
-                        textBlockinMan.VerticalAlignment = VerticalAlignment.Top;
-                        textBlockinMan.FontWeight = FontWeights.Normal;
-                        textBlockinMan.Text = ent.srvText4Image;
+                        TextBlock appTextBlock = new TextBlock();
+                        appTextBlock.Margin = new Thickness(8, 5, 0, 0);
+                        appTextBlock.VerticalAlignment = VerticalAlignment.Top;
+                        appTextBlock.FontWeight = FontWeights.Normal;
+                        appTextBlock.Text = ent.srvText4Image;
 
-                        textBlockinMan.Height = 38;
-                        textBlockinMan.Width = 72;
-                        textBlockinMan.TextAlignment = TextAlignment.Left;
-                        textBlockinMan.TextWrapping = TextWrapping.Wrap;
-                        myStackPanel.Children.Add(textBlockinMan);
+                        appTextBlock.Height = 38;
+                        appTextBlock.Width = 72;
+                        appTextBlock.TextAlignment = TextAlignment.Left;
+                        appTextBlock.TextWrapping = TextWrapping.Wrap;
+                        myStackPanel.Children.Add(appTextBlock);
                         btnList[count].Content = myStackPanel;
                         btnList[count].Tag = ent;
-                        if (textBlockinMan.Text.Length == 0 && myStackPanel.Children.Count == 0)
+                        if (appTextBlock.Text.Length == 0 && myStackPanel.Children.Count == 0)
                         {
-                            textBlockinMan.Text = ent.serviceID;
+                            appTextBlock.Text = ent.serviceID;
                         }
 
                         textList[count].IsEnabled = ent.isBtnDisabled == false;
@@ -650,20 +648,20 @@ namespace HBUI.View
                         btnList[count].IsEnabled = textList[count].IsEnabled;
                         textList[count].Visibility = System.Windows.Visibility.Visible;
                         btnList[count].Visibility = System.Windows.Visibility.Visible;
-                        if (String.Compare(textBlockinMan.Text, textList[count].Text, StringComparison.CurrentCultureIgnoreCase) == 0)
+                        if (String.Compare(appTextBlock.Text, textList[count].Text, StringComparison.CurrentCultureIgnoreCase) == 0)
                         {
-                            AutomationProperties.SetName(btnList[count], textBlockinMan.Text);
+                            AutomationProperties.SetName(btnList[count], appTextBlock.Text);
                         }
                         else
                         {
-                            AutomationProperties.SetName(btnList[count], textBlockinMan.Text + textList[count].Text);
+                            AutomationProperties.SetName(btnList[count], appTextBlock.Text + textList[count].Text);
                         }
                         count++;
                         j++;
                     }
-                    catch (Exception exceptionException)
+                    catch (Exception ex)
                     {
-                        TraceMessage.Error("Recommended apps loading metadata: " + exceptionException.ToString());
+                        TraceMessage.Error("Recommended apps loading metadata: " + ex.ToString());
                         j++;
                     }
                 }
@@ -762,9 +760,9 @@ namespace HBUI.View
                     ProxyToQB.TrackQBHomeBaseEvents(HomeBaseTrackingCode.QB_HB_SignIn);
                 }               
             }
-            catch (Exception exceptionException)
+            catch (Exception ex)
             {
-                TraceMessage.Error("Error in sign In Button click in HomeBase " + exceptionException.Message);
+                TraceMessage.Error("Error in sign In Button click in HomeBase " + ex.Message);
             }
 
             TraceMessage.Info("signInBtnOne_Click Ends ...");
@@ -917,9 +915,9 @@ namespace HBUI.View
                         pQB.ProcessQBCommand(urlCommand, false);
                     }
             }
-            catch (Exception exceptionException)
+            catch (Exception ex)
             {
-                TraceMessage.Error("Error in My Account Link click in HomeBase " + exceptionException.Message);
+                TraceMessage.Error("Error in My Account Link click in HomeBase " + ex.Message);
             }
             finally
             {
@@ -964,9 +962,9 @@ namespace HBUI.View
                     }
                 }
             }
-            catch (Exception exceptionException)
+            catch (Exception ex)
             {
-                TraceMessage.Error("Error in view Owner Button click in HomeBase " + exceptionException.Message);
+                TraceMessage.Error("Error in view Owner Button click in HomeBase " + ex.Message);
             }
             finally
             {
@@ -1090,9 +1088,9 @@ namespace HBUI.View
                         pQB.ProcessQBCommand(urlCommand, false);
                     }
             }
-            catch (Exception exceptionException)
+            catch (Exception ex)
             {
-                TraceMessage.Error("Error in My Account Link click in HomeBase " + exceptionException.Message);
+                TraceMessage.Error("Error in My Account Link click in HomeBase " + ex.Message);
             }
             finally
             {
