@@ -45,15 +45,10 @@ namespace InProductRegistration
                     return responseString;
                 }
 
-                string licNo = lic;
-                string productEOC = prono;
-
-                string unirgNodenLicenseNumber = licNo.Replace("-", "");
-                string unirgNodenProductNumber = productEOC.Replace("-", "");
+                string licenseNumber = lic.Replace("-", "");
+                string productNumber = prono.Replace("-", "");
 
                 /***************SOAP Body***************/
-                string soapEnvelope = string.Empty;
-
                 var hostUrl = GetConfigValue("InProdRegEnv");
                 if (string.IsNullOrEmpty(hostUrl))
                 {
@@ -62,7 +57,7 @@ namespace InProductRegistration
 
                 hostUrl = hostUrl + AUTH_API;
 
-                string soapBody = string.Format(GETLICENSEINFOSTRING, unirgNodenLicenseNumber, unirgNodenProductNumber);
+                string soapBody = string.Format(GETLICENSEINFOSTRING, licenseNumber, productNumber);
                 /***************************************/
 
                 byte[] bytes = System.Text.Encoding.UTF8.GetBytes(soapBody);
@@ -76,7 +71,7 @@ namespace InProductRegistration
 
                 /*----- Authentication Header-----*/
                 request.Headers.Add("SOAPAction", SOAPACTION);
-                var dummyIUSOptions = new ROAHelper.Model.IUSOptions(soapEnvelope, false);
+                var dummyIUSOptions = new ROAHelper.Model.IUSOptions(string.Empty, false);
                 var IUSHeaderCol = IUSHelper.GetOAuth2Header(dummyIUSOptions);
                 request.Headers.Add(IUSHeaderCol);
 
