@@ -109,7 +109,7 @@ namespace HBUI.Utils
             return "qbw:qbhelp?" + "hapid=" + strHAPID + "&action=show&scope=topicAndContext&mode=default";
         }
 
-        public void FormatSSNorEIN(string fieldName, string fieldValue, ref string formatedValue)
+        public void FormatSSNorEIN(string fieldName, string fieldValue, ref string formattedValue)
         {
             try
             {
@@ -119,7 +119,7 @@ namespace HBUI.Utils
 
                 if (strResult != IntPtr.Zero)
                 {
-                    formatedValue = System.Runtime.InteropServices.Marshal.PtrToStringAnsi(strResult);
+                    formattedValue = System.Runtime.InteropServices.Marshal.PtrToStringAnsi(strResult);
                     FEATURESBRIDGE.DeleteString(strResult);
                 }
             }

@@ -149,7 +149,7 @@ namespace HBUI.Model
 
                         errorMessage = string.Format(
                             FIELD_LEN_ERROR_FORMAT,
-                            "Each address line", LN_ADDR.ToString());
+                            "Each address line", LN_ADDR);
                         FieldValidationStatus = XAML_VALIDATION_NONE;
                         break;
                     case "SelectedTaxForm":

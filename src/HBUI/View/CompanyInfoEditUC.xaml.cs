@@ -168,10 +168,9 @@ namespace HBUI.View
         }
         int GetLineCount(string text)
         {
-            char[] charArray = text.ToCharArray(0, text.Length);
             int count = 0;
 
-            foreach (char c in charArray)
+            foreach (char c in text)
             {
                 if (c == NEWLINE)
                     count++;
