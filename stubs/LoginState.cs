@@ -1,7 +1,6 @@
 // Stand-in for QuickBooks' LeftNavigationPane sign-in state machine and its QIMWrapper. Signing
 // in and out goes through the IPPLogin stand-in; no dialog is shown.
 using IPPLogin;
-using LeftNavigationPane.MyApplications.ViewModel;
 
 namespace LeftNavigationPane.MyApplications.Model
 {

@@ -1,7 +1,5 @@
-using HBUI.Commands;
 using ManagedCommon.Utils.Tracing;
 using System;
-using System.Linq;
 
 namespace HBUI.Utils
 {

@@ -1,4 +1,3 @@
-using ManagedCommon;
 using ManagedCommon.QBEnvironment;
 using ManagedCommon.Utils.Tracing;
 using ROAHelper.Utils;
