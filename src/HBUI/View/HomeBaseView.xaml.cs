@@ -729,9 +729,9 @@ namespace HBUI.View
         }
         #endregion UI
 
-        private void signInBtnOne_Click(object sender, RoutedEventArgs e)
+        private void signInBtn_Click(object sender, RoutedEventArgs e)
         {
-            TraceMessage.Info("signInBtnOne_Click Begins ...");
+            TraceMessage.Info("signInBtn_Click Begins ...");
             
             try
             {
@@ -760,19 +760,19 @@ namespace HBUI.View
                 TraceMessage.Error("Error in sign In Button click in HomeBase " + ex.Message);
             }
 
-            TraceMessage.Info("signInBtnOne_Click Ends ...");
+            TraceMessage.Info("signInBtn_Click Ends ...");
         }
 
         // Help Link Click Handler
-        private void missingAppsHelpLink_MouseDown(object sender, RoutedEventArgs e)
+        private void missingAppsHelpLink_Click(object sender, RoutedEventArgs e)
         {
             try
             {
-                TraceMessage.Info("missingAppsHelpLink_MouseDown begins");
+                TraceMessage.Info("missingAppsHelpLink_Click begins");
 
                 m_ProxyQB.ExecQBCommand(ProxyToQB.GetQBHAPId("HAP_COMPANY_MISSING_APPS"));
 
-                TraceMessage.Info("missingAppsHelpLink_MouseDown ends");
+                TraceMessage.Info("missingAppsHelpLink_Click ends");
             }
             catch (Exception ex)
             {
