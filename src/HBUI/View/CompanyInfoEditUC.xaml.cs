@@ -190,7 +190,7 @@ namespace HBUI.View
                     int validPLinecount = MAX_LINE_ADDRESS - currTextLinecount + 1;
                     if (validPLinecount > 0)
                     {
-                        string addrstringTocopy = ClipboardText.Substring(0, GetNthIndex(ClipboardText, NEWLINE, validPLinecount) - 1);
+                        string addrstringTocopy = ClipboardText.Substring(0, GetNthIndex(ClipboardText, NEWLINE, validPLinecount)).TrimEnd('\r');
                         txt.AppendText(addrstringTocopy);
                     }
                 }

@@ -489,7 +489,7 @@ namespace HBUI.View
                     myStackPanel.Children.Add(appTextBlock);
                     btnList[count].Content = myStackPanel;
                     btnList[count].Tag = ent;
-                    if (appTextBlock.Text.Length == 0 && myStackPanel.Children.Count == 0)
+                    if (appTextBlock.Text.Length == 0 && im.Source == null)
                     {
                         appTextBlock.Text = ent.serviceID;
                     }
@@ -633,7 +633,7 @@ namespace HBUI.View
                         myStackPanel.Children.Add(appTextBlock);
                         btnList[count].Content = myStackPanel;
                         btnList[count].Tag = ent;
-                        if (appTextBlock.Text.Length == 0 && myStackPanel.Children.Count == 0)
+                        if (appTextBlock.Text.Length == 0 && im.Source == null)
                         {
                             appTextBlock.Text = ent.serviceID;
                         }
