@@ -79,7 +79,11 @@ namespace InProductRegistration
                 reqStream.Close();
 
                 /*----- HTTP GET Response-----*/
-                responseString = new StreamReader(request.GetResponse().GetResponseStream()).ReadToEnd();
+                using (WebResponse response = request.GetResponse())
+                using (StreamReader reader = new StreamReader(response.GetResponseStream()))
+                {
+                    responseString = reader.ReadToEnd();
+                }
             }
             catch (WebException webExp)
             {
